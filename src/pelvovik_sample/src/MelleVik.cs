@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityInjector;
 using UnityInjector.Attributes;
+using Debug = UnityEngine.Debug;
 
 namespace COM3D2.MelleVik.Plugin
 {

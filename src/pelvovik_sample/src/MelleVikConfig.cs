@@ -50,7 +50,7 @@ namespace COM3D2.MelleVik.Plugin
             string pszParentDirectory = Path.GetDirectoryName(hAsmLocation);
             string pszFilepath;
 
-            pszFilepath = pszParentDirectory + "\\"+ pszPluginConfigDir + "\\" + pszPluginConfigFilename;
+            pszFilepath = pszParentDirectory + Path.DirectorySeparatorChar + pszPluginConfigDir + Path.DirectorySeparatorChar + pszPluginConfigFilename;
 
             return pszFilepath;
         }

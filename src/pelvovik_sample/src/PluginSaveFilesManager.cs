@@ -31,13 +31,13 @@ namespace COM3D2.MelleVik.Plugin
         // プラグインの設定ファイルのフルパスを読み出す。
         public string GetSaveDirectoryPath()
         {
-            string pszDirName = "Config\\MelleVik";
+            string pszDirName = Path.Combine("Config", "MelleVik");
 
             // プラグインのあるパスの導出
             string path1 = Assembly.GetExecutingAssembly().Location;
             string pluginDir = Path.GetDirectoryName(path1);
             string filepath;
-            filepath = pluginDir + "\\" + pszDirName;
+            filepath = pluginDir + Path.DirectorySeparatorChar + pszDirName;
 
             // ディレクトリの存在を保証する
             Directory.CreateDirectory(filepath);
@@ -79,7 +79,7 @@ namespace COM3D2.MelleVik.Plugin
             string filepath;
 
             filename = String.Format("PELVOVIKSave_{0}_{1}{2}", now.ToString("yyyyMMdd"), now.ToString("HHmmss"), FileExtension);
-            filepath = GetSaveDirectoryPath() + "\\" + filename;
+            filepath = GetSaveDirectoryPath() + Path.DirectorySeparatorChar + filename;
 
             bool flg = File.Exists(filepath);
             while (flg)
@@ -87,7 +87,7 @@ namespace COM3D2.MelleVik.Plugin
                 now = DateTime.Now;
 
                 filename = String.Format("PELVOVIKSave_{0}_{1}{2}", now.ToString("yyyyMMdd"), now.ToString("HHmmss"), FileExtension);
-                filepath = GetSaveDirectoryPath() + "\\" + filename;
+                filepath = GetSaveDirectoryPath() + Path.DirectorySeparatorChar + filename;
 
                 flg = File.Exists(filepath);
             }
