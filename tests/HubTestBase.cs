@@ -34,6 +34,26 @@ namespace COM3D2.MelleVik.Plugin.Tests
             hHub.Start();
         }
 
+        // 設定ファイルに ShowPanel true と追加の設定を書いてから編集シーンに入る
+        protected void OpenEditScene(string pszSettings)
+        {
+            File.WriteAllText(MelleVikConfig.GetConfigFilepath(), "<MelleVik><ShowPanel>true</ShowPanel>" + pszSettings + "</MelleVik>");
+            SceneManager.LoadScene("SceneEdit");
+        }
+
+        protected void Click(string pszButton)
+        {
+            GUILayout.clickedButton = pszButton;
+            hHub.OnGUI();
+        }
+
+        protected void Hold(params KeyCode[] keys)
+        {
+            Input.heldKeys.Clear();
+            Input.heldKeys.UnionWith(keys);
+            hHub.Update();
+        }
+
         public void Dispose()
         {
             SceneManager.sceneLoaded -= hHub.OnChangedSceneLevel;
