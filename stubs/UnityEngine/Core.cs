@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Q,
         RightShift,
         LeftShift,

@@ -19,12 +19,10 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        public string name;
         internal readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
 
         public GameObject(string name)
         {
-            this.name = name;
         }
 
         // Unity と同じく、コンポーネントを作って Awake を呼ぶ

@@ -24,11 +24,8 @@ namespace UnityInjector.Attributes
     [AttributeUsage(AttributeTargets.Class)]
     public class PluginFilterAttribute : Attribute
     {
-        public string ExeName { get; private set; }
-
         public PluginFilterAttribute(string exeName)
         {
-            ExeName = exeName;
         }
     }
 
@@ -46,11 +43,8 @@ namespace UnityInjector.Attributes
     [AttributeUsage(AttributeTargets.Class)]
     public class PluginVersionAttribute : Attribute
     {
-        public string Version { get; private set; }
-
         public PluginVersionAttribute(string version)
         {
-            Version = version;
         }
     }
 }
