@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -9,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityInjector;
 using UnityInjector.Attributes;
-using Debug = UnityEngine.Debug;
 
 namespace COM3D2.MelleVik.Plugin
 {
