@@ -63,10 +63,10 @@ namespace COM3D2.MelleVik.Plugin
         {
             hPCS = new PluginConfigStrage();
 
-            // 他プラグインにJPDT起動通知
+            // 他プラグインにPELVOVIK起動通知
             PELVOVIKSendNotifyInitStart();
 
-            // 他プラグインにJPDT対応プロトコルの通知を依頼
+            // 他プラグインにPELVOVIK対応プロトコルの通知を依頼
             PELVOVIKSendRequestSupportedProtcols();
         }
 
@@ -195,17 +195,17 @@ namespace COM3D2.MelleVik.Plugin
 
             hLoadFileScroll = GUILayout.BeginScrollView(hLoadFileScroll);
 
-            foreach (var hJSFToken in hPluginSaveFileManager.PELVOVIKSaveFileTokens)
+            foreach (var hSaveFileToken in hPluginSaveFileManager.PELVOVIKSaveFileTokens)
             {
                 GUIStyle style;
-                if (hJSFToken.nIndex == nCurrentSelectedReadFileIndex)
+                if (hSaveFileToken.nIndex == nCurrentSelectedReadFileIndex)
                     style = hPluginManager.hStyleSelectionListItemSelected;
                 else
                     style = hPluginManager.hStyleSelectionListItemNormal;
 
-                if (GUILayout.Button(hJSFToken.pszTitle, style, GUILayout.Width(nWidth), GUILayout.MaxHeight(nHeight)))
+                if (GUILayout.Button(hSaveFileToken.pszTitle, style, GUILayout.Width(nWidth), GUILayout.MaxHeight(nHeight)))
                 {
-                    nCurrentSelectedReadFileIndex = hJSFToken.nIndex;
+                    nCurrentSelectedReadFileIndex = hSaveFileToken.nIndex;
                 }
             }
             GUILayout.EndScrollView();
@@ -214,7 +214,7 @@ namespace COM3D2.MelleVik.Plugin
         }
 
         //--------------------------------------
-        // JPDT関連のメッセージ
+        // PELVOVIK関連のメッセージ
         //--------------------------------------
         public void PELVOVIKSendNotifyInitStart()
         {

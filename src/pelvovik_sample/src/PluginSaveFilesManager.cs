@@ -45,7 +45,7 @@ namespace COM3D2.MelleVik.Plugin
             return filepath;
         }
 
-        // JPDT保存ファイル一覧を更新する
+        // PELVOVIK保存ファイル一覧を更新する
         public void MakePluginSaveFileList()
         {
             string[] files = Directory.GetFiles(GetSaveDirectoryPath());
@@ -71,7 +71,7 @@ namespace COM3D2.MelleVik.Plugin
             phPELVOVIKSaveFileTokens = tokenList.ToArray();
         }
 
-        // JPDTプラグイン保存ファイルを書き出す
+        // PELVOVIKプラグイン保存ファイルを書き出す
         public void WritePELVOVIKSaveFile()
         {
             DateTime now = DateTime.Now;
@@ -135,7 +135,7 @@ namespace COM3D2.MelleVik.Plugin
             }
         }
 
-        // JPDTプラグイン保存ファイルを読み込む
+        // PELVOVIKプラグイン保存ファイルを読み込む
         public void ReadPELVOVIKSaveFile(int index)
         {
             // 読込条件チェック
