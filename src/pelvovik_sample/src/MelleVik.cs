@@ -75,9 +75,9 @@ namespace COM3D2.MelleVik.Plugin
         // 各種コールバック
         // --------------------------------
         // 0.1g New! イベント起動時実行処理
-        public void OnChangedSceneLevel(Scene scenename, LoadSceneMode SceneMode)
+        public void OnChangedSceneLevel(Scene scene, LoadSceneMode SceneMode)
         {
-            if( scenename.name == "SceneEdit" )
+            if( scene.name == "SceneEdit" )
             {
                 if( flgSceneMode != ESceneMode.Edit )
                 {
@@ -126,8 +126,7 @@ namespace COM3D2.MelleVik.Plugin
                 rect = hPluginManager.UpdateCurrentWndSize(1.0f);
 
             // メインウィンドウの生成
-            GUI.WindowFunction func = new GUI.WindowFunction(DrawUI);
-            hPluginManager.RectPanel = GUI.Window(hPluginManager.PanelID, rect, func, hPluginManager.PanelTitle, hPluginManager.hStyleWindow);
+            hPluginManager.RectPanel = GUI.Window(hPluginManager.PanelID, rect, DrawUI, hPluginManager.PanelTitle, hPluginManager.hStyleWindow);
 
             // GUIScaleを元に戻す
             if( hPluginConfig.hGUIScaling.flgEnableGUIScaling )
