@@ -35,22 +35,20 @@ namespace COM3D2.MelleVik.Plugin
 
         public bool CheckKeyDown()
         {
-            bool key = Input.GetKey(flgKeyCode) && CheckBindingKeyState();
-
-            return key;
+            return Input.GetKey(flgKeyCode) && CheckBindingKeyState();
         }
 
         protected bool CheckBindingKeyState()
         {
             bool ctrl =
                 flgEnableCtrl ? Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftControl)
-                              : (!Input.GetKey(KeyCode.RightControl) && !Input.GetKey(KeyCode.LeftControl)) ? true : false;
+                              : (!Input.GetKey(KeyCode.RightControl) && !Input.GetKey(KeyCode.LeftControl));
             bool shift =
                 flgEnableShift ? Input.GetKey(KeyCode.RightShift) || Input.GetKey(KeyCode.LeftShift)
-                              : (!Input.GetKey(KeyCode.RightShift) && !Input.GetKey(KeyCode.LeftShift)) ? true : false;
+                              : (!Input.GetKey(KeyCode.RightShift) && !Input.GetKey(KeyCode.LeftShift));
             bool alt =
                 flgEnableAlt ? Input.GetKey(KeyCode.RightAlt) || Input.GetKey(KeyCode.LeftAlt)
-                              : (!Input.GetKey(KeyCode.RightAlt) && !Input.GetKey(KeyCode.LeftAlt)) ? true : false;
+                              : (!Input.GetKey(KeyCode.RightAlt) && !Input.GetKey(KeyCode.LeftAlt));
 
             return ctrl && shift && alt;
         }
