@@ -138,9 +138,7 @@ namespace COM3D2.MelleVik.Plugin
         // ウィンドウ高さを導出
         protected int GetPanelHeight()
         {
-            int nResult = PluginManager.nPanelBaseHeight;
-
-            return nResult;
+            return PluginManager.nPanelBaseHeight;
         }
 
 
@@ -151,11 +149,8 @@ namespace COM3D2.MelleVik.Plugin
             float max_x = Screen.width * width_coefficient;
             float max_y = Screen.height * width_coefficient;
 
-            float panel_x = 0.0f;
-            panel_x = hRectPanel.x * dGUIScale;
-
-            float panel_y = 0.0f;
-            panel_y = hRectPanel.y * dGUIScale;
+            float panel_x = hRectPanel.x * dGUIScale;
+            float panel_y = hRectPanel.y * dGUIScale;
 
             if (panel_x > max_x)
                 hRectPanel.x = 5f;
@@ -177,11 +172,7 @@ namespace COM3D2.MelleVik.Plugin
 
         public string GetCurrentPanelPos()
         {
-            String pszPos = "";
-
-            pszPos = hRectPanel.x.ToString("G9") + "," + hRectPanel.y.ToString("G9");
-
-            return pszPos;
+            return hRectPanel.x.ToString("G9") + "," + hRectPanel.y.ToString("G9");
         }
 
 
@@ -233,9 +224,7 @@ namespace COM3D2.MelleVik.Plugin
                 }
             }
 
-            Rect hRectTempPanel = new Rect(x, y, PluginManager.nPanelWidth, height);
-
-            return hRectTempPanel;
+            return new Rect(x, y, PluginManager.nPanelWidth, height);
         }
 
         // GUIスタイルを初期化する
