@@ -42,7 +42,7 @@ namespace COM3D2.MelleVik.Plugin
         protected bool flgNonLockShowWnd;
 
         public int nLabelFontSize = 14;
-        public int nEditerFontSizew = 12;
+        public int nEditerFontSize = 12;
 
 
         public GUIStyle hStyleWindow;       // ウィンドウ
@@ -240,7 +240,7 @@ namespace COM3D2.MelleVik.Plugin
             // 通常のボタン
             hStyleStdButton = new GUIStyle(GUI.skin.button)
             {
-                fontSize = nEditerFontSizew,
+                fontSize = nEditerFontSize,
                 alignment = TextAnchor.MiddleCenter,
             };
 
