@@ -48,11 +48,8 @@ namespace COM3D2.MelleVik.Plugin
 
             string hAsmLocation = Assembly.GetExecutingAssembly().Location;
             string pszParentDirectory = Path.GetDirectoryName(hAsmLocation);
-            string pszFilepath;
 
-            pszFilepath = pszParentDirectory + Path.DirectorySeparatorChar + pszPluginConfigDir + Path.DirectorySeparatorChar + pszPluginConfigFilename;
-
-            return pszFilepath;
+            return pszParentDirectory + Path.DirectorySeparatorChar + pszPluginConfigDir + Path.DirectorySeparatorChar + pszPluginConfigFilename;
         }
 
         // 設定ファイルのXMLをロードする

@@ -20,7 +20,7 @@ namespace COM3D2.MelleVik.Plugin
 
         public PluginConfigStrage()
         {
-            hDicConfigStrage = new Dictionary<string, XElement[]>(); ;
+            hDicConfigStrage = new Dictionary<string, XElement[]>();
         }
 
         public bool CreateConfigStrage(string text)
