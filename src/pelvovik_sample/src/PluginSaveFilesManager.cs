@@ -34,15 +34,14 @@ namespace COM3D2.MelleVik.Plugin
             string pszDirName = Path.Combine("Config", "MelleVik");
 
             // プラグインのあるパスの導出
-            string path1 = Assembly.GetExecutingAssembly().Location;
-            string pluginDir = Path.GetDirectoryName(path1);
-            string filepath;
-            filepath = pluginDir + Path.DirectorySeparatorChar + pszDirName;
+            string hAsmLocation = Assembly.GetExecutingAssembly().Location;
+            string pluginDir = Path.GetDirectoryName(hAsmLocation);
+            string pszDirPath = pluginDir + Path.DirectorySeparatorChar + pszDirName;
 
             // ディレクトリの存在を保証する
-            Directory.CreateDirectory(filepath);
+            Directory.CreateDirectory(pszDirPath);
 
-            return filepath;
+            return pszDirPath;
         }
 
         // PELVOVIK保存ファイル一覧を更新する
@@ -120,7 +119,7 @@ namespace COM3D2.MelleVik.Plugin
 
             using (FileStream hfs = new FileStream(filepath, FileMode.Create))
             {
-                //3) XmlWriterインスタンス化
+                // XmlWriterインスタンス化
                 XmlWriterSettings ws = new XmlWriterSettings();
                 ws.Encoding = new UTF8Encoding(false); // BOM無し
                 ws.Indent = true;   // 省略時はfalse
@@ -129,7 +128,7 @@ namespace COM3D2.MelleVik.Plugin
                 XmlWriter w = XmlWriter.Create(hfs, ws);
                 xDoc.Save(w);
 
-                //4) 後始末
+                // 後始末
                 w.Close();
                 hfs.Close();
             }
@@ -142,8 +141,7 @@ namespace COM3D2.MelleVik.Plugin
             if( index < 0 || index >= phPELVOVIKSaveFileTokens.Length )
                 return;
 
-            string filepath;
-            filepath = phPELVOVIKSaveFileTokens[index].pszFullPath;
+            string filepath = phPELVOVIKSaveFileTokens[index].pszFullPath;
             bool flg = File.Exists(filepath);
             if( !flg )
                 return;
