@@ -6,7 +6,7 @@ using Xunit;
 
 namespace COM3D2.MelleVik.Plugin.Tests
 {
-    // ジョブが頼る規則、分岐、エラー処理
+    // 各機能が頼る規則、分岐、エラー処理
     public class RuleTests : HubTestBase
     {
         [Fact]

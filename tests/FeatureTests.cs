@@ -7,8 +7,8 @@ using Xunit;
 
 namespace COM3D2.MelleVik.Plugin.Tests
 {
-    // PLAN.md の各ジョブを、ホストと同じ手順で動かす
-    public class JobTests : HubTestBase
+    // ハブの各機能を、ホストと同じ手順で動かす
+    public class FeatureTests : HubTestBase
     {
         [Fact]
         public void StartHandshakeLogsThePeersAnswers()
